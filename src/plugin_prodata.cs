@@ -468,7 +468,7 @@ namespace plugins {
 
 				// Se a exigibilidade for 4, o elemento CodigoPais recebe o código do pais informado no complemento do serviço
 				if (orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ExigibilidadeISS == 4) {
-					if (orig.ComplementoServicos[0].Servico.CodigoPais != null) ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.CodigoPais = orig.ComplementoServicos[i].Servico.CodigoPais;
+					if (orig.ComplementoServicos[i].Servico.CodigoPais != null) ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.CodigoPais = orig.ComplementoServicos[i].Servico.CodigoPais;
 				}
 				
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.NumeroProcesso = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.NumeroProcesso;
