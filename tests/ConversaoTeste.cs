@@ -32,7 +32,6 @@ namespace tests {
 			var certificado = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "teste.pfx"), "teste");
 			AssinadorXml.AssinaXML(certificado, "Rps", "Id", "InfDeclaracaoPrestacaoServico", ref xml);
 			AssinadorXml.AssinaXML(certificado, "LoteRps", "Id", null, ref xml);
-			File.WriteAllText("/tmp/assinado.xml", xml.OuterXml);
 			ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_prodata.xsd", xml);
 			var assinaturas = xml.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
 			Assert.Equal(3, assinaturas.Count);
