@@ -112,7 +112,7 @@ namespace prodataws {
 			if (erros.Count > 0) return new XElement(ns + resposta, new XElement(ns + "ListaMensagemRetorno", erros)).ToString();
 
 			var emitidas = declaracoes.Select(Emite).ToList();
-			var protocolo = (lotes.Count + 1).ToString("D10");
+			var protocolo = (lotes.Count + 1).ToString();
 			lotes[protocolo] = emitidas;
 			var saida = new XElement(ns + resposta, new XElement(ns + "NumeroLote", (string)lote.Element(ns + "NumeroLote")), new XElement(ns + "DataRecebimento", DateTime.Now.ToString("s")), new XElement(ns + "Protocolo", protocolo));
 			if (raiz.Name.LocalName == "EnviarLoteRpsSincronoEnvio") saida.Add(new XElement(ns + "ListaNfse", emitidas.Select(n => n.CompNfse)));
