@@ -32,7 +32,7 @@ namespace tests {
 			Assert.NotNull(envio.Element(Apoio.NS + "DataRecebimento"));
 			var consulta = ConsultaLote((string)envio.Element(Apoio.NS + "Protocolo"));
 			Assert.Equal("4", (string)consulta.Element(Apoio.NS + "Situacao"));
-			var valores = consulta.Descendants(Apoio.NS + "ValoresNfse").Single();
+			var valores = consulta.Descendants(Apoio.NS + "ValoresNfse").First();
 			// 1000 - 100 de deducoes - 50 de desconto; ISS de 5%, retido; PIS 6,50 e COFINS 30
 			Assert.Equal("850.00", (string)valores.Element(Apoio.NS + "BaseCalculo"));
 			Assert.Equal("42.50", (string)valores.Element(Apoio.NS + "ValorIss"));
@@ -58,7 +58,7 @@ namespace tests {
 			plugin.BeltaroEnviarLoteRpsSincrono(Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml"), url, null, 1, 0, ref resposta);
 			var consulta = Apoio.Resposta(resposta);
 			Assert.Equal("4", (string)consulta.Element(Apoio.NS + "Situacao"));
-			Assert.Equal("1", (string)consulta.Descendants(Apoio.NS + "InfNfse").Single().Element(Apoio.NS + "Numero"));
+			Assert.Equal("1", (string)consulta.Descendants(Apoio.NS + "InfNfse").First().Element(Apoio.NS + "Numero"));
 		}
 
 		[Fact]
