@@ -13,7 +13,7 @@ namespace nfsecomum {
 			config.ValidationType = ValidationType.Schema;
 			config.Schemas.Add(ns, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, arquivoXsd));
 			config.ValidationEventHandler += (origem, e) => erros += e.Message + Environment.NewLine;
-			using (var leitor = XmlReader.Create(new StringReader(xml.OuterXml), config)) {
+			using (var leitor = XmlReader.Create(new XmlNodeReader(xml), config)) {
 				while (leitor.Read()) { }
 			}
 			if (erros != "") throw new Exception("XML inválido para " + arquivoXsd + ":" + Environment.NewLine + erros);

@@ -11,7 +11,7 @@ namespace tests {
 
 	// conversoes, assinatura e validacao do plug-in, sem servidor
 	public class ConversaoTeste {
-		private const string NS = "http://www.abrasf.org.br/nfse.xsd";
+		private static readonly string NS = Apoio.NS.NamespaceName;
 		private readonly plugin_prodata plugin = new plugin_prodata();
 
 		[Fact]

@@ -48,11 +48,6 @@ namespace prodataws {
 			new Thread(Atende) { IsBackground = true }.Start();
 		}
 
-		public void Para()
-		{
-			ouvinte.Close();
-		}
-
 		private void Atende()
 		{
 			while (ouvinte.IsListening) {
@@ -107,11 +102,12 @@ namespace prodataws {
 		{
 			var lote = raiz.Element(ns + "LoteRps");
 			var declaracoes = lote.Element(ns + "ListaRps").Elements(ns + "Rps").Select(r => r.Element(ns + "InfDeclaracaoPrestacaoServico")).ToList();
-			var erros = declaracoes.Where(d => notas.Any(n => n.Rps == ChaveRps(d.Element(ns + "Rps").Element(ns + "IdentificacaoRps")) && n.Prestador == (string)d.Element(ns + "Prestador").Element(ns + "CpfCnpj")))
-				.Select(d => Mensagem("E10", "RPS " + ChaveRps(d.Element(ns + "Rps").Element(ns + "IdentificacaoRps")) + " já informado.", "Envie um RPS com outro número.")).ToList();
+			var novas = declaracoes.Select(d => new Nota { Rps = ChaveRps(d.Element(ns + "Rps").Element(ns + "IdentificacaoRps")), Prestador = (string)d.Element(ns + "Prestador").Element(ns + "CpfCnpj") }).ToList();
+			var erros = novas.Where(nova => notas.Any(n => n.Rps == nova.Rps && n.Prestador == nova.Prestador))
+				.Select(nova => Mensagem("E10", "RPS " + nova.Rps + " já informado.", "Envie um RPS com outro número.")).ToList();
 			if (erros.Count > 0) return new XElement(ns + resposta, new XElement(ns + "ListaMensagemRetorno", erros)).ToString();
 
-			var emitidas = declaracoes.Select(Emite).ToList();
+			var emitidas = novas.Zip(declaracoes, Emite).ToList();
 			var protocolo = (lotes.Count + 1).ToString();
 			lotes[protocolo] = emitidas;
 			var saida = new XElement(ns + resposta, new XElement(ns + "NumeroLote", (string)lote.Element(ns + "NumeroLote")), new XElement(ns + "DataRecebimento", DateTime.Now.ToString("s")), new XElement(ns + "Protocolo", protocolo));
@@ -119,7 +115,7 @@ namespace prodataws {
 			return saida.ToString();
 		}
 
-		private Nota Emite(XElement declaracao)
+		private Nota Emite(Nota nota, XElement declaracao)
 		{
 			var servico = declaracao.Element(ns + "Servico");
 			var valores = servico.Element(ns + "Valores");
@@ -128,10 +124,7 @@ namespace prodataws {
 			var valorIss = Math.Round(baseCalculo * valor("Aliquota") / 100, 2, MidpointRounding.AwayFromZero);
 			var retencoes = valor("ValorPis") + valor("ValorCofins") + valor("ValorInss") + valor("ValorIr") + valor("ValorCsll") + valor("OutrasRetencoes") + ((string)servico.Element(ns + "IssRetido") == "1" ? valorIss : 0);
 			var liquido = valor("ValorServicos") - retencoes - valor("DescontoIncondicionado") - valor("DescontoCondicionado");
-			var nota = new Nota();
 			nota.Numero = (notas.Count + 1).ToString();
-			nota.Rps = ChaveRps(declaracao.Element(ns + "Rps").Element(ns + "IdentificacaoRps"));
-			nota.Prestador = (string)declaracao.Element(ns + "Prestador").Element(ns + "CpfCnpj");
 			nota.CompNfse = new XElement(ns + "CompNfse", new XElement(ns + "Nfse", new XElement(ns + "InfNfse", new XAttribute("Id", "nfse" + nota.Numero),
 				new XElement(ns + "Numero", nota.Numero),
 				new XElement(ns + "CodigoVerificacao", Guid.NewGuid().ToString("N").Substring(0, 9).ToUpper()),
@@ -148,8 +141,9 @@ namespace prodataws {
 
 		private string ConsultaLote(XElement raiz)
 		{
+			var protocolo = (string)raiz.Element(ns + "Protocolo");
 			List<Nota> emitidas;
-			if (!lotes.TryGetValue((string)raiz.Element(ns + "Protocolo"), out emitidas)) return new XElement(ns + "ConsultarLoteRpsResposta", new XElement(ns + "Situacao", 1), new XElement(ns + "ListaMensagemRetorno", Mensagem("E86", "Protocolo " + (string)raiz.Element(ns + "Protocolo") + " não encontrado.", "Informe o protocolo recebido no envio do lote."))).ToString();
+			if (!lotes.TryGetValue(protocolo, out emitidas)) return new XElement(ns + "ConsultarLoteRpsResposta", new XElement(ns + "Situacao", 1), new XElement(ns + "ListaMensagemRetorno", Mensagem("E86", "Protocolo " + protocolo + " não encontrado.", "Informe o protocolo recebido no envio do lote."))).ToString();
 			return new XElement(ns + "ConsultarLoteRpsResposta", new XElement(ns + "Situacao", 4), new XElement(ns + "ListaNfse", emitidas.Select(n => n.CompNfse))).ToString();
 		}
 
