@@ -86,6 +86,8 @@ namespace nfse_prodata {
 		public tcValoresDeclaracaoServico Valores;
 		public sbyte IssRetido;
 		public sbyte ResponsavelRetencao;
+		[XmlIgnore]
+		public bool ResponsavelRetencaoSpecified;
 		public string ItemListaServico;
 		public int CodigoCnae;
 		[XmlIgnore]

@@ -442,6 +442,7 @@ namespace plugins {
 				// converte os outros campos do servico:
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.IssRetido = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.IssRetido;
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ResponsavelRetencao = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ResponsavelRetencao;
+				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ResponsavelRetencaoSpecified = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ResponsavelRetencaoSpecified;
 				if (orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ItemListaServico.Substring(2, 1) != ".") {
 					var item1 = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ItemListaServico.Substring(0, 2);
 					var item2 = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Servico.ItemListaServico.Substring(2, 2);
@@ -888,8 +889,8 @@ namespace plugins {
 					valDest.DescontoCondicionado = valOrig.DescontoCondicionado;
 				}
 				servDest.IssRetido = servOrig.IssRetido;
-				servDest.ResponsavelRetencaoSpecified = servDest.ResponsavelRetencaoSpecified;
-				servDest.ResponsavelRetencao = servDest.ResponsavelRetencao;
+				servDest.ResponsavelRetencaoSpecified = servOrig.ResponsavelRetencaoSpecified;
+				servDest.ResponsavelRetencao = servOrig.ResponsavelRetencao;
 				servDest.ItemListaServico = servOrig.ItemListaServico;
 				servDest.CodigoCnaeSpecified = servOrig.CodigoCnaeSpecified;
 				servDest.CodigoCnae = servOrig.CodigoCnae;

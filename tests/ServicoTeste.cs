@@ -37,6 +37,8 @@ namespace tests {
 			Assert.Equal("850.00", (string)valores.Element(Apoio.NS + "BaseCalculo"));
 			Assert.Equal("42.50", (string)valores.Element(Apoio.NS + "ValorIss"));
 			Assert.Equal("871.00", (string)valores.Element(Apoio.NS + "ValorLiquidoNfse"));
+			// o responsavel pela retencao do RPS volta na NFS-e
+			Assert.Equal("1", (string)consulta.Descendants(Apoio.NS + "ResponsavelRetencao").Single());
 		}
 
 		[Fact]
@@ -74,6 +76,7 @@ namespace tests {
 			var nfse = Apoio.Resposta(resposta).Descendants(Apoio.NS + "InfNfse").Single();
 			Assert.Equal("2", (string)nfse.Element(Apoio.NS + "Numero"));
 			Assert.Equal("200.00", (string)nfse.Descendants(Apoio.NS + "ValorLiquidoNfse").Single());
+			Assert.Empty(nfse.Descendants(Apoio.NS + "ResponsavelRetencao"));
 		}
 
 		[Fact]
