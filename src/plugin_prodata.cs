@@ -387,7 +387,7 @@ namespace plugins {
 			ermr.LoteRps.versao = orig.EnviarLoteRpsEnvio.LoteRps.versao;
 			ermr.LoteRps.NumeroLote = orig.EnviarLoteRpsEnvio.LoteRps.NumeroLote;
 			ermr.LoteRps.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-			ermr.LoteRps.CpfCnpj.ItemElementName = (((orig.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+			ermr.LoteRps.CpfCnpj.ItemElementName = orig.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 			ermr.LoteRps.CpfCnpj.Item = orig.EnviarLoteRpsEnvio.LoteRps.CpfCnpj.Item;
 			ermr.LoteRps.InscricaoMunicipal = orig.EnviarLoteRpsEnvio.LoteRps.InscricaoMunicipal;
 			ermr.LoteRps.QuantidadeRps = orig.EnviarLoteRpsEnvio.LoteRps.QuantidadeRps;
@@ -477,7 +477,7 @@ namespace plugins {
 				// converte o Prestador
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador = new nfse_prodata.tcIdentificacaoPrestador();
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.ItemElementName = (((orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.ItemElementName = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.Item = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj.Item;
 				ermr.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.InscricaoMunicipal = orig.EnviarLoteRpsEnvio.LoteRps.ListaRps[i].InfDeclaracaoPrestacaoServico.Prestador.InscricaoMunicipal;
 
@@ -492,7 +492,7 @@ namespace plugins {
 						dsttm.IdentificacaoTomador = new nfse_prodata.tcIdentificacaoTomador();
 						if (dttm.IdentificacaoTomador.CpfCnpj != null) {
 							dsttm.IdentificacaoTomador.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-							dsttm.IdentificacaoTomador.CpfCnpj.ItemElementName = (((dttm.IdentificacaoTomador.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+							dsttm.IdentificacaoTomador.CpfCnpj.ItemElementName = dttm.IdentificacaoTomador.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 							dsttm.IdentificacaoTomador.CpfCnpj.Item = dttm.IdentificacaoTomador.CpfCnpj.Item;
 						}
 						if (dttm.IdentificacaoTomador.InscricaoMunicipal != null && dttm.IdentificacaoTomador.InscricaoMunicipal != "") {
@@ -585,7 +585,7 @@ namespace plugins {
 			nfse_prodata.ConsultarLoteRpsEnvio ermr = new nfse_prodata.ConsultarLoteRpsEnvio();
 			ermr.Prestador = new nfse_prodata.tcIdentificacaoPrestador();
 			ermr.Prestador.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-			ermr.Prestador.CpfCnpj.ItemElementName = (((orig.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+			ermr.Prestador.CpfCnpj.ItemElementName = orig.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 			ermr.Prestador.CpfCnpj.Item = orig.ConsultarLoteRpsEnvio.Prestador.CpfCnpj.Item;
 			ermr.Prestador.InscricaoMunicipal = orig.ConsultarLoteRpsEnvio.Prestador.InscricaoMunicipal;
 			ermr.Protocolo = orig.ConsultarLoteRpsEnvio.Protocolo;
@@ -627,7 +627,7 @@ namespace plugins {
 			nfse_prodata.ConsultarNfseRpsEnvio ermr = new nfse_prodata.ConsultarNfseRpsEnvio();
 			ermr.Prestador = new nfse_prodata.tcIdentificacaoPrestador();
 			ermr.Prestador.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-			ermr.Prestador.CpfCnpj.ItemElementName = (((orig.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+			ermr.Prestador.CpfCnpj.ItemElementName = orig.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 			ermr.Prestador.CpfCnpj.Item = orig.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item;
 			ermr.Prestador.InscricaoMunicipal = orig.ConsultarNfseRpsEnvio.Prestador.InscricaoMunicipal;
 			ermr.IdentificacaoRps = new nfse_prodata.tcIdentificacaoRps();
@@ -663,7 +663,7 @@ namespace plugins {
 			nfse_prodata.ConsultarNfseFaixaEnvio ermr = new nfse_prodata.ConsultarNfseFaixaEnvio();
 			ermr.Prestador = new nfse_prodata.tcIdentificacaoPrestador();
 			ermr.Prestador.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-			ermr.Prestador.CpfCnpj.ItemElementName = (((orig.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+			ermr.Prestador.CpfCnpj.ItemElementName = orig.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 			ermr.Prestador.CpfCnpj.Item = orig.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj.Item;
 			ermr.Prestador.InscricaoMunicipal = orig.ConsultarNfseFaixaEnvio.Prestador.InscricaoMunicipal;
 			ermr.Faixa = new nfse_prodata.ConsultarNfseFaixaEnvioFaixa();
@@ -707,7 +707,7 @@ namespace plugins {
 			ermr.Pedido.InfPedidoCancelamento.Id = orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.Id;
 			ermr.Pedido.InfPedidoCancelamento.IdentificacaoNfse = new nfse_prodata.tcIdentificacaoNfse();
 			ermr.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj = new nfse_prodata.tcCpfCnpj();
-			ermr.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName = (((orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName != ItemChoiceType.Cpf) ? 1 : 0) == 0 ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj);
+			ermr.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName = orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName == ItemChoiceType.Cpf ? nfse_prodata.ItemChoiceType.Cpf : nfse_prodata.ItemChoiceType.Cnpj;
 			ermr.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item = orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item;
 			ermr.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal = orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal;
 			string numNFse = Funcoes.FunGenericas.retornaNumeroNfse(orig.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
