@@ -534,8 +534,8 @@ namespace plugins {
 						// telefone nao pode ser maior que 10 caracteres
 						if (dttm.Contato.Telefone != null) {
 							if (dttm.Contato.Telefone.Length > 10) {
-								var ttttt = dttm.Contato.Telefone.Trim().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "");
-								if (ttttt.Length > 10) dsttm.Contato.Telefone = ttttt.Substring(1, 10); else dsttm.Contato.Telefone = ttttt;
+								var telefone = dttm.Contato.Telefone.Trim().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "");
+								if (telefone.Length > 10) dsttm.Contato.Telefone = telefone.Substring(1, 10); else dsttm.Contato.Telefone = telefone;
 							}
 							else
 								dsttm.Contato.Telefone = dttm.Contato.Telefone;
