@@ -935,8 +935,8 @@ namespace plugins {
 					inf.Tomador.Endereco.CodigoPaisSpecified = true;
 					if (infOrig.Tomador.Endereco.CodigoPais != null && infOrig.Tomador.Endereco.CodigoPais != "")
 						inf.Tomador.Endereco.CodigoPais = Int32.Parse(infOrig.Tomador.Endereco.CodigoPais.Trim());
-					if ((infOrig.Tomador.Endereco.Cep != null))
-						inf.Tomador.Endereco.Cep = infOrig.Tomador.Endereco.Cep.ToString();
+					if (infOrig.Tomador.Endereco.Cep != null)
+						inf.Tomador.Endereco.Cep = infOrig.Tomador.Endereco.Cep;
 				}
 				if (infOrig.Tomador.Contato != null) {
 					inf.Tomador.Contato = new nfsetipos.tcContato();
