@@ -93,7 +93,7 @@ namespace plugins {
 							else if (node.LocalName.Equals("Mensagem")) msg = node.InnerText;
 							if (node.LocalName.Equals("Correcao")) corr = node.InnerText;
 						}
-						msgErro = msgErro + "<MensagemRetorno>" + "<Codigo>" + cod + "</Codigo><Mensagem>" + msg + "</Mensagem>" + "<Correcao>" + corr + "</Correcao>" + "</MensagemRetorno>";
+						msgErro = msgErro + "<MensagemRetorno>" + "<Codigo>" + System.Security.SecurityElement.Escape(cod) + "</Codigo><Mensagem>" + System.Security.SecurityElement.Escape(msg) + "</Mensagem>" + "<Correcao>" + System.Security.SecurityElement.Escape(corr) + "</Correcao>" + "</MensagemRetorno>";
 					}
 				}
 
@@ -102,7 +102,7 @@ namespace plugins {
 				resposta = "<EnviarLoteRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\">"
 					+ "<NumeroLote>"+envio.EnviarLoteRpsEnvio.LoteRps.NumeroLote+"</NumeroLote>"
 					+ "<DataRecebimento>"+envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.DataEmissao.ToString("yyyy-MM-ddTHH:mm:ss")+"</DataRecebimento>"
-					+ "<Protocolo>" + protocoloRps + "</Protocolo>"
+					+ "<Protocolo>" + System.Security.SecurityElement.Escape(protocoloRps) + "</Protocolo>"
 					+ "</EnviarLoteRpsResposta>";
 
 				var cRetorno = "<ConsultarLoteRpsResposta xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><Situacao>3</Situacao><ListaMensagemRetorno>" + msgErro + "</ListaMensagemRetorno></ConsultarLoteRpsResposta>";
@@ -752,7 +752,7 @@ namespace plugins {
 						tipc.IdentificacaoNfse = new nfsetipos.tcIdentificacaoNfse();
 						if (nipc.IdentificacaoNfse.CpfCnpj != null) {
 							tipc.IdentificacaoNfse.CpfCnpj = new nfsetipos.tcCpfCnpj();
-							tipc.IdentificacaoNfse.CpfCnpj.ItemElementName = nfsetipos.ItemChoiceType.Cnpj;
+							tipc.IdentificacaoNfse.CpfCnpj.ItemElementName = nipc.IdentificacaoNfse.CpfCnpj.ItemElementName == nfse_prodata.ItemChoiceType.Cnpj ? nfsetipos.ItemChoiceType.Cnpj : nfsetipos.ItemChoiceType.Cpf;
 							tipc.IdentificacaoNfse.CpfCnpj.Item = nipc.IdentificacaoNfse.CpfCnpj.Item;
 						}
 						tipc.IdentificacaoNfse.InscricaoMunicipal = nipc.IdentificacaoNfse.InscricaoMunicipal;
@@ -833,7 +833,7 @@ namespace plugins {
 				nfseDest.EnderecoPrestadorServico.Uf = nfseOrig.PrestadorServico.Endereco.Uf;
 				if (nfseOrig.PrestadorServico.Endereco.CodigoPais != null && nfseOrig.PrestadorServico.Endereco.CodigoPais != "")
 					nfseDest.EnderecoPrestadorServico.CodigoPais = Int32.Parse(nfseOrig.PrestadorServico.Endereco.CodigoPais.Trim());
-				nfseDest.EnderecoPrestadorServico.CodigoPaisSpecified = nfseOrig.PrestadorServico.Endereco.CodigoMunicipioSpecified;
+				nfseDest.EnderecoPrestadorServico.CodigoPaisSpecified = nfseOrig.PrestadorServico.Endereco.CodigoPais != null && nfseOrig.PrestadorServico.Endereco.CodigoPais != "";
 				nfseDest.EnderecoPrestadorServico.Cep = nfseOrig.PrestadorServico.Endereco.Cep;
 			}
 			if (nfseOrig.OrgaoGerador != null) {
@@ -911,7 +911,7 @@ namespace plugins {
 			if (infOrig.Prestador != null) {
 				inf.Prestador = new nfsetipos.tcIdentificacaoPrestador();
 				inf.Prestador.CpfCnpj = new nfsetipos.tcCpfCnpj();
-				inf.Prestador.CpfCnpj.ItemElementName = nfsetipos.ItemChoiceType.Cnpj;
+				inf.Prestador.CpfCnpj.ItemElementName = infOrig.Prestador.CpfCnpj.ItemElementName == nfse_prodata.ItemChoiceType.Cnpj ? nfsetipos.ItemChoiceType.Cnpj : nfsetipos.ItemChoiceType.Cpf;
 				inf.Prestador.CpfCnpj.Item = infOrig.Prestador.CpfCnpj.Item;
 				inf.Prestador.InscricaoMunicipal = infOrig.Prestador.InscricaoMunicipal;
 			}
@@ -1015,7 +1015,7 @@ namespace plugins {
 				return retorno;
 			}
 			catch {
-				retorno = "<ConsultarLoteRpsResposta><Situacao>3</Situacao><ListaMensagemRetorno><MensagemRetorno><Codigo>99</Codigo><Mensagem>Arquivo " + chave + " não encontrado na pasta lotes!</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno></ConsultarLoteRpsResposta>";
+				retorno = "<ConsultarLoteRpsResposta><Situacao>3</Situacao><ListaMensagemRetorno><MensagemRetorno><Codigo>99</Codigo><Mensagem>Arquivo " + System.Security.SecurityElement.Escape(chave) + " não encontrado na pasta lotes!</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno></ConsultarLoteRpsResposta>";
 				return retorno;
 			}
 		}

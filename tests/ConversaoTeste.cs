@@ -116,6 +116,7 @@ namespace tests {
 			var nfse = ((nfsetipos.ConsultarNfseFaixaRespostaListaNfse)resposta.Item).CompNfse.Single().Nfse.InfNfse;
 			Assert.Equal(new[] { "7", "AB12", "Rua A" }, new[] { nfse.Numero, nfse.CodigoVerificacao, nfse.EnderecoPrestadorServico.Endereco });
 			Assert.Equal(1058, nfse.EnderecoPrestadorServico.CodigoPais);
+			Assert.True(nfse.EnderecoPrestadorServico.CodigoPaisSpecified);
 			Assert.Equal(95.00m, nfse.ValoresNfse.ValorLiquidoNfse);
 		}
 	}

@@ -51,6 +51,16 @@ namespace tests {
 			Assert.Equal("3", (string)consulta.Element(Apoio.NS + "Situacao"));
 			Assert.Contains("RPS A.1.1 já informado", consulta.Value);
 			Assert.Contains("não encontrado na pasta lotes", ConsultaLote("Z.99").Value);
+			// a serie com & volta escapada no protocolo, na mensagem guardada e na de arquivo nao encontrado
+			var serie = Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml");
+			foreach (var rps in serie.EnviarLoteRpsEnvio.LoteRps.ListaRps) rps.InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie = "A&B";
+			serie.ComplementoRps[0].IdentificacaoRps.Serie = "A&B";
+			var resposta = "";
+			plugin.BeltaroEnviarLoteRps(serie, url, null, ref resposta);
+			plugin.BeltaroEnviarLoteRps(serie, url, null, ref resposta);
+			Assert.Equal("A&B.1", (string)Apoio.Resposta(resposta).Element(Apoio.NS + "Protocolo"));
+			Assert.Contains("RPS A&B.1.1 já informado", ConsultaLote("A&B.1").Value);
+			Assert.Contains("A&B.2 não encontrado", ConsultaLote("A&B.2").Value);
 		}
 
 		[Fact]
@@ -91,6 +101,22 @@ namespace tests {
 			Assert.NotNull(confirmacao.Element(Apoio.NS + "DataHora"));
 			plugin.BeltaroCancelarNfse(envio, url, null, ref resposta);
 			Assert.Contains("já está cancelada", Apoio.Resposta(resposta).Value);
+		}
+
+		[Fact]
+		public void PrestadorPorCpfVoltaComCpf()
+		{
+			var cpf = new nfsetipos.tcCpfCnpj { ItemElementName = nfsetipos.ItemChoiceType.Cpf, Item = "98765432100" };
+			var lote = Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml");
+			foreach (var rps in lote.EnviarLoteRpsEnvio.LoteRps.ListaRps) rps.InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj = cpf;
+			var resposta = "";
+			plugin.BeltaroEnviarLoteRps(lote, url, null, ref resposta);
+			var prestador = ConsultaLote((string)Apoio.Resposta(resposta).Element(Apoio.NS + "Protocolo")).Descendants(Apoio.NS + "Prestador").First();
+			Assert.Equal("98765432100", (string)prestador.Descendants(Apoio.NS + "Cpf").Single());
+			var cancelamento = Apoio.Le<BeltaroCancelarNfseEnvio>("CancelarNfse.xml");
+			cancelamento.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj = cpf;
+			plugin.BeltaroCancelarNfse(cancelamento, url, null, ref resposta);
+			Assert.Equal("98765432100", (string)Apoio.Resposta(resposta).Descendants(Apoio.NS + "Cpf").Single());
 		}
 
 		[Fact]
