@@ -8,10 +8,10 @@ namespace tests {
 		private readonly IPluginSolucao plugin = new plugins.plugin_prodata();
 		private readonly string url = Apoio.Servidor();
 
-		private string EnviaLote(System.Security.Cryptography.X509Certificates.X509Certificate2 certificado = null)
+		private string EnviaLote(System.Security.Cryptography.X509Certificates.X509Certificate2 certificado = null, BeltaroEnviarLoteRpsEnvio envio = null)
 		{
 			var resposta = "";
-			plugin.BeltaroEnviarLoteRps(Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml"), url, certificado, ref resposta);
+			plugin.BeltaroEnviarLoteRps(envio ?? Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml"), url, certificado, ref resposta);
 			return resposta;
 		}
 
@@ -55,10 +55,8 @@ namespace tests {
 			var serie = Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml");
 			foreach (var rps in serie.EnviarLoteRpsEnvio.LoteRps.ListaRps) rps.InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Serie = "A&B";
 			serie.ComplementoRps[0].IdentificacaoRps.Serie = "A&B";
-			var resposta = "";
-			plugin.BeltaroEnviarLoteRps(serie, url, null, ref resposta);
-			plugin.BeltaroEnviarLoteRps(serie, url, null, ref resposta);
-			Assert.Equal("A&B.1", (string)Apoio.Resposta(resposta).Element(Apoio.NS + "Protocolo"));
+			EnviaLote(null, serie);
+			Assert.Equal("A&B.1", (string)Apoio.Resposta(EnviaLote(null, serie)).Element(Apoio.NS + "Protocolo"));
 			Assert.Contains("RPS A&B.1.1 já informado", ConsultaLote("A&B.1").Value);
 			Assert.Contains("A&B.2 não encontrado", ConsultaLote("A&B.2").Value);
 		}
@@ -109,12 +107,11 @@ namespace tests {
 			var cpf = new nfsetipos.tcCpfCnpj { ItemElementName = nfsetipos.ItemChoiceType.Cpf, Item = "98765432100" };
 			var lote = Apoio.Le<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps.xml");
 			foreach (var rps in lote.EnviarLoteRpsEnvio.LoteRps.ListaRps) rps.InfDeclaracaoPrestacaoServico.Prestador.CpfCnpj = cpf;
-			var resposta = "";
-			plugin.BeltaroEnviarLoteRps(lote, url, null, ref resposta);
-			var prestador = ConsultaLote((string)Apoio.Resposta(resposta).Element(Apoio.NS + "Protocolo")).Descendants(Apoio.NS + "Prestador").First();
+			var prestador = ConsultaLote((string)Apoio.Resposta(EnviaLote(null, lote)).Element(Apoio.NS + "Protocolo")).Descendants(Apoio.NS + "Prestador").First();
 			Assert.Equal("98765432100", (string)prestador.Descendants(Apoio.NS + "Cpf").Single());
 			var cancelamento = Apoio.Le<BeltaroCancelarNfseEnvio>("CancelarNfse.xml");
 			cancelamento.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj = cpf;
+			var resposta = "";
 			plugin.BeltaroCancelarNfse(cancelamento, url, null, ref resposta);
 			Assert.Equal("98765432100", (string)Apoio.Resposta(resposta).Descendants(Apoio.NS + "Cpf").Single());
 		}
